@@ -41,11 +41,19 @@ namespace PracticeLog
             // Open the database and pull in the schema
             myDBConnection = new SQLiteConnection("Data Source=" + fileLocation);
             myDBConnection.Open();
-            SQLiteCommand cmd = new SQLiteCommand("select username, user_id, web from User", myDBConnection);
-            SQLiteDataReader reader = cmd.ExecuteReader();
-            myUserTable = new DataTable();
-            myUserTable.Load(reader);
-            myDBConnection.Close();
+            try
+            {
+                using (SQLiteCommand cmd = new SQLiteCommand("select username, user_id, web from User", myDBConnection))
+                using (SQLiteDataReader reader = cmd.ExecuteReader())
+                {
+                    myUserTable = new DataTable();
+                    myUserTable.Load(reader);
+                }
+            }
+            finally
+            {
+                myDBConnection.Close();
+            }
             return true;
         }
 
@@ -194,12 +202,20 @@ namespace PracticeLog
             else // local user, or the web load failed
             {
                 myDBConnection.Open();
-                SQLiteCommand cmd = new SQLiteCommand("select date, minutes, notes from Day where user_id = @name", myDBConnection);
-                cmd.Parameters.AddWithValue("@name", user.Name);
-                SQLiteDataReader reader = cmd.ExecuteReader();
                 DataTable dayTable = new DataTable();
-                dayTable.Load(reader);
-                myDBConnection.Close();
+                try
+                {
+                    using (SQLiteCommand cmd = new SQLiteCommand("select date, minutes, notes from Day where user_id = @name", myDBConnection))
+                    {
+                        cmd.Parameters.AddWithValue("@name", user.Name);
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                            dayTable.Load(reader);
+                    }
+                }
+                finally
+                {
+                    myDBConnection.Close();
+                }
 
                 foreach (DataRow row in dayTable.Rows)
                 {

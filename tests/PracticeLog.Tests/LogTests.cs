@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -47,7 +48,7 @@ namespace PracticeLog
         }
 
         [Fact]
-        public void NewLogHoldsAddedUsersAndMissingFileIsNotOpened()
+        public void NewLogHoldsAddedUsersAndMissingOrBrokenFileIsNotOpened()
         {
             Assert.False(new LocalDB().openDatabase(myFile));
             newLog(myFile, "player1");
@@ -55,6 +56,20 @@ namespace PracticeLog
             Assert.True(db.userExists("player1"));
             Assert.False(db.userExists("player2"));
             Assert.Null(db.loadUser("player2"));
+
+            // A log that lacks a table throws, and leaves the log closed for its next use.
+            User user = db.loadUser("player1");
+            using (SQLiteConnection c = new SQLiteConnection("Data Source=" + myFile))
+            {
+                c.Open();
+                new SQLiteCommand("ALTER TABLE Day RENAME TO Days", c).ExecuteNonQuery();
+                Assert.Throws<SQLiteException>(() => db.loadUser("player1"));
+                Assert.True(db.addNewUser(new User { Name = "player2", ID = "player2" }));
+                new SQLiteCommand("ALTER TABLE Days RENAME TO Day; ALTER TABLE User RENAME TO Users", c).ExecuteNonQuery();
+            }
+            Assert.Throws<SQLiteException>(() => db.openDatabase(myFile));
+            user.getDayForDate(DateTime.Today).Minutes = 30;
+            db.saveDay(user.getDayForDate(DateTime.Today), user);
         }
 
         [Fact]
