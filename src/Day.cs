@@ -11,16 +11,10 @@ namespace PracticeLog
 {
     class Day : INotifyPropertyChanged
     {
-        private PropertyChangedEventHandler _propertyChanged;
-        
         private int myMinutes;
         private string myNotes = "";
         private DateTime myDate;
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add { _propertyChanged += value; }
-            remove { _propertyChanged -= value; }
-        }
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public int Minutes
         {
@@ -28,8 +22,8 @@ namespace PracticeLog
             set
             {
                 myMinutes = value;
-                if (_propertyChanged != null)
-                    _propertyChanged(this, new PropertyChangedEventArgs("Minutes"));
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new PropertyChangedEventArgs("Minutes"));
             }
         }
 
@@ -39,8 +33,8 @@ namespace PracticeLog
             set
             {
                 myNotes = value;
-                if (_propertyChanged != null)
-                    _propertyChanged(this, new PropertyChangedEventArgs("Notes"));
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new PropertyChangedEventArgs("Notes"));
             }
         }
 

@@ -120,12 +120,7 @@ namespace PracticeLog
             this.PerformLayout ( );
         }
 
-        private PropertyChangedEventHandler _propertyChanged;
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add { _propertyChanged += value; }
-            remove { _propertyChanged -= value; }
-        }
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// True only when the dialog is built with a starting number of minutes. It chooses
@@ -137,7 +132,7 @@ namespace PracticeLog
         {
             get { return myMinutes; }
             // Every change is announced as Display, the only property the label is bound to.
-            set { myMinutes = value; if ( _propertyChanged != null ) _propertyChanged ( this, new PropertyChangedEventArgs ( "Display" ) ); }
+            set { myMinutes = value; if ( PropertyChanged != null ) PropertyChanged ( this, new PropertyChangedEventArgs ( "Display" ) ); }
         }
         private double myStartMinutes;
 
