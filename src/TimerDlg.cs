@@ -197,26 +197,25 @@ namespace PracticeLog
 
         private void mTimer_Tick ( object sender, EventArgs e )
         {
-            // Dividing by 10000 gives milliseconds and then by 1000 gives whole seconds, so this
-            // local holds truncated seconds despite its name.
-            long ticks = ( DateTime.Now.Ticks - myStartTicks ) / 10000 / 1000;
+            // Whole seconds since the start, truncated.
+            long seconds = ( DateTime.Now.Ticks - myStartTicks ) / TimeSpan.TicksPerSecond;
             if ( myCountdown )
             {
                 // The test is strictly greater. A 30-minute countdown shows zero at 1800 s, then
                 // stops and plays the sound on the first tick past 1800 s. The sound plays once
                 // because the timer is stopped.
-                if ( ticks > myStartMinutes * 60.0 )
+                if ( seconds > myStartMinutes * 60.0 )
                 {
                     mTimer.Stop ( );
                     Minutes = 0;
                     SystemSounds.Exclamation.Play ( );
                 }
                 else
-                    Minutes = myStartMinutes - ticks / 60.0;
+                    Minutes = myStartMinutes - seconds / 60.0;
             }
             else
             {
-                Minutes = (double)ticks / 60.0;
+                Minutes = (double)seconds / 60.0;
             }
         }
         public int elapsedTime() {
