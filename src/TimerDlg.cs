@@ -50,7 +50,7 @@ namespace PracticeLog
             // The label shows Display through the binding source and refreshes whenever
             // PropertyChanged names "Display".
             this.label1.DataBindings.Add ( new Binding ( "Text", this.timerDlgBindingSource, "Display", true ) );
-            this.label1.Font = new Font ( "Microsoft Sans Serif", 72F, FontStyle.Regular, GraphicsUnit.Point, ( ( byte ) ( 0 ) ) );
+            this.label1.Font = new Font ( "Microsoft Sans Serif", 72F, FontStyle.Regular, GraphicsUnit.Point, 0 );
             this.label1.Location = new Point ( 12, 9 );
             this.label1.Name = "label1";
             this.label1.Size = new Size ( 417, 108 );
@@ -59,7 +59,7 @@ namespace PracticeLog
             // 
             // mPauseBtn
             // 
-            this.mPauseBtn.Anchor = ( ( AnchorStyles ) ( ( AnchorStyles.Bottom | AnchorStyles.Left ) ) );
+            this.mPauseBtn.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.mPauseBtn.Location = new Point ( 30, 137 );
             this.mPauseBtn.Name = "mPauseBtn";
             this.mPauseBtn.Size = new Size ( 75, 23 );
@@ -81,7 +81,7 @@ namespace PracticeLog
             // 
             // mCancelBtn
             // 
-            this.mCancelBtn.Anchor = ( ( AnchorStyles ) ( ( AnchorStyles.Bottom | AnchorStyles.Right ) ) );
+            this.mCancelBtn.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.mCancelBtn.DialogResult = DialogResult.Cancel;
             this.mCancelBtn.Location = new Point ( 318, 137 );
             this.mCancelBtn.Name = "mCancelBtn";
@@ -215,7 +215,7 @@ namespace PracticeLog
             }
             else
             {
-                Minutes = (double)seconds / 60.0;
+                Minutes = seconds / 60.0;
             }
         }
         public int elapsedTime() {
