@@ -69,8 +69,6 @@ namespace PracticeLog
                 return false;
             }
             // http://www.ehow.com/how_4480481_create-sqlite-database-using-c.html
-            FileInfo f = new FileInfo(filename);
-
             SQLiteConnectionStringBuilder s = new SQLiteConnectionStringBuilder();
             s.DataSource = filename;
             SQLiteConnection sqc = new SQLiteConnection(s.ConnectionString);

@@ -257,8 +257,7 @@ namespace PracticeLog
             // Sets the picker to today with the time part zeroed, so StartDate starts as today at
             // midnight rather than the current time of day.
             DateTime now = DateTime.Now;
-            DateTime noTime = new DateTime(now.Year, DateTime.Now.Month, DateTime.Now.Day);
-            mStartDate.Value = noTime;
+            mStartDate.Value = new DateTime(now.Year, now.Month, now.Day);
         }
 
         public string Username
