@@ -9,7 +9,7 @@ namespace PracticeLog
 {
     // Class to reference the SQLite database that contains:
     //   * User table: name, id, and is it backed by the web?
-    //   * Days table: user_id, date, minutes, comments
+    //   * Day table: user_id, date, minutes, notes
     class LocalDB : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
